@@ -7,8 +7,7 @@ using System.Windows.Media;
 namespace TemperatureIndicator
 {
     /// <summary>
-    /// The template is expected to supply these named parts. The unit frame is fetched under the
-    /// name "UnitFrame", not the name declared here.
+    /// The template is expected to supply these named parts.
     /// </summary>
     [TemplatePart(Name = "scaleGrid", Type = typeof(Grid))]
     [TemplatePart(Name = "Bargraph", Type = typeof(Rectangle))]
@@ -16,7 +15,7 @@ namespace TemperatureIndicator
     [TemplatePart(Name = "UnitText", Type = typeof(TextBlock))]
     [TemplatePart(Name = "Border", Type = typeof(Path))]
     [TemplatePart(Name = "IndicatorBorder", Type = typeof(Path))]
-    [TemplatePart(Name = "myUnitFrame", Type = typeof(Path))]
+    [TemplatePart(Name = "UnitFrame", Type = typeof(Path))]
     public class TemperatureIndicatorControl : Control
     {
         private Grid rootGrid;
@@ -97,13 +96,9 @@ namespace TemperatureIndicator
         /// </summary>
         public static readonly DependencyProperty MajorDivisionCountProperty =
             DependencyProperty.Register
-                ("MajorDivisionCount", typeof(double), typeof(TemperatureIndicatorControl),
+                ("MajorDivisionsCount", typeof(double), typeof(TemperatureIndicatorControl),
                 new PropertyMetadata(OnBackgroundPropertyChanged));
 
-        /// <summary>
-        /// The CLR name differs from the registered name "MinorDivisionCount"/"MajorDivisionCount";
-        /// XAML binds through the registered name.
-        /// </summary>
         public double MajorDivisionsCount
         {
             get
@@ -119,7 +114,7 @@ namespace TemperatureIndicator
 
         public static readonly DependencyProperty MinorDivisionCountProperty =
             DependencyProperty.Register
-                ("MinorDivisionCount", typeof(double), typeof(TemperatureIndicatorControl),
+                ("MinorDivisionsCount", typeof(double), typeof(TemperatureIndicatorControl),
                 new PropertyMetadata(OnBackgroundPropertyChanged));
 
         public double MinorDivisionsCount
