@@ -750,11 +750,12 @@ namespace TemperatureIndicator
 
             double vectorBarFactor = ((-1 * MaximumScaleMark + 75) / (MaxValue - MinValue));
 
-            // The height is clamped between 0 and 174. The constant 4 lifts the bar slightly at
+            // The height is clamped between 0 and 174; Height takes no negative value, so a value
+            // below MinValue is clamped before it is set. The constant 4 lifts the bar slightly at
             // MinValue so its bottom lies in the bulb.
             myBargraph.MaxHeight = 174;
             myBargraph.MinHeight = 0;
-            myBargraph.Height = vectorBarFactor * (bargraphValue - MinValue) + 4;
+            myBargraph.Height = Math.Max(0, vectorBarFactor * (bargraphValue - MinValue) + 4);
 
         }
 
