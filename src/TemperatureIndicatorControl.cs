@@ -554,15 +554,14 @@ namespace TemperatureIndicator
             // drawing methods.
             myUnitFrame = this.GetTemplateChild("UnitFrame") as Path;
             myUnitText = this.GetTemplateChild("UnitText") as TextBlock;
-            // Any exception thrown during the first draw is discarded, so a faulty template or bad
-            // settings leave a partial or blank control.
+            // As in the change handlers, only a missing part's NullReferenceException is discarded.
             try
             {
                 DrawScale();
                 AnimateBargraph(CurrentValue);
                 DrawElementStyle();
             }
-            catch (Exception)
+            catch (NullReferenceException)
             {
 
             }
