@@ -468,7 +468,7 @@ namespace TemperatureIndicator
 
         public TemperatureIndicatorControl()
         {
-
+            IsVisibleChanged += (sender, e) => OnBackgroundPropertyChanged(e);
         }
 
         static TemperatureIndicatorControl()
@@ -496,8 +496,8 @@ namespace TemperatureIndicator
 
         /// <summary>
         /// Skipped until the control is initialised and visible; OnApplyTemplate performs the first
-        /// draw instead. A redraw needs all three steps: DrawScale sets MaximumScaleMark, which
-        /// AnimateBargraph reads.
+        /// draw instead, and IsVisibleChanged redraws once the control is shown again. A redraw
+        /// needs all three steps: DrawScale sets MaximumScaleMark, which AnimateBargraph reads.
         /// </summary>
         virtual public void OnBackgroundPropertyChanged(DependencyPropertyChangedEventArgs e)
         {
