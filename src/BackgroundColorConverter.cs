@@ -14,7 +14,7 @@ namespace TemperatureIndicator
         /// Expects a Color; any other value makes the cast throw. The result is a vertical gradient
         /// whose top is lighter than its bottom.
         /// </summary>
-        public object Convert(object value, Type targetType, object parameter, System.Globalization.CultureInfo culture)
+        public object Convert(object value, Type targetType, object parameter, CultureInfo culture)
         {
             Color colorBackground = (Color)value;
             LinearGradientBrush backgroundBrush = new LinearGradientBrush();
