@@ -10,8 +10,7 @@ namespace TemperatureIndicator {
         /// conversion.
         /// </summary>
         public object Convert(object value, Type targetType, object parameter, CultureInfo culture) {
-            Color myColorBrush = (Color) value;
-            return new SolidColorBrush(myColorBrush);
+            return new SolidColorBrush((Color) value);
         }
 
         /// <summary>
