@@ -766,15 +766,12 @@ namespace TemperatureIndicator
         /// </summary>
         private Color GetScaleGradientColor(double i)
         {
-            Color colorScaleValue;
             double deltaR = (TickPositivColor.R - TickNegativColor.R) / MajorDivisionsCount;
             double deltaG = (TickPositivColor.G - TickNegativColor.G) / MajorDivisionsCount;
             double deltaB = (TickPositivColor.B - TickNegativColor.B) / MajorDivisionsCount;
             // Convert.ToByte throws on values outside 0–255. That can happen when an index goes
             // beyond MajorDivisionsCount, or when NaN results from a count of 0.
-            colorScaleValue = Color.FromRgb(Convert.ToByte(Math.Round(TickNegativColor.R + i * deltaR)), Convert.ToByte(Math.Round(TickNegativColor.G + i * deltaG)), Convert.ToByte(Math.Round((TickNegativColor.B + i * deltaB))));
-
-            return colorScaleValue;
+            return Color.FromRgb(Convert.ToByte(Math.Round(TickNegativColor.R + i * deltaR)), Convert.ToByte(Math.Round(TickNegativColor.G + i * deltaG)), Convert.ToByte(Math.Round((TickNegativColor.B + i * deltaB))));
         }
 
     }
