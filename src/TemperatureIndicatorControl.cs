@@ -605,20 +605,20 @@ namespace TemperatureIndicator
                 
             // The loop is inclusive, so it draws MajorDivisionsCount + 1 major ticks covering both
             // ends of the scale.
-            for (double counterOne = 0; counterOne <= MajorDivisionsCount; counterOne++)
+            for (double majorTickIndex = 0; majorTickIndex <= MajorDivisionsCount; majorTickIndex++)
                 {
                     Rectangle myMajorTickLeft = new Rectangle();
                     myMajorTickLeft.Height = MajorTickSize.Height;
                     myMajorTickLeft.Width = MajorTickSize.Width;
                     // Major ticks shade from the negative colour at index 0 to the positive colour
                     // at the last index.
-                    myMajorTickLeft.Fill = new SolidColorBrush(GetScaleGradientColor(counterOne));
+                    myMajorTickLeft.Fill = new SolidColorBrush(GetScaleGradientColor(majorTickIndex));
 
 
                     Rectangle myMajorTickRight = new Rectangle();
                     myMajorTickRight.Height = MajorTickSize.Height;
                     myMajorTickRight.Width = MajorTickSize.Width;
-                    myMajorTickRight.Fill = new SolidColorBrush(GetScaleGradientColor(counterOne));
+                    myMajorTickRight.Fill = new SolidColorBrush(GetScaleGradientColor(majorTickIndex));
 
                     TransformGroup majorTickTransformer = new TransformGroup();
 
@@ -626,7 +626,7 @@ namespace TemperatureIndicator
                     TranslateTransform majorTranslator = new TranslateTransform();
                     // The scale spans 170 units upwards from Y = 75. For example, with 10
                     // divisions the ticks are 17 apart, so tick 0 sits at 75 and tick 10 at -95.
-                    majorTranslator.Y = 75 + (-1 * counterOne * (170 / (MajorDivisionsCount)));
+                    majorTranslator.Y = 75 + (-1 * majorTickIndex * (170 / (MajorDivisionsCount)));
 
 
                     majorTickTransformer.Children.Add(majorTranslator);
@@ -644,16 +644,16 @@ namespace TemperatureIndicator
                     scaleGrid.Children.Add(myMajorTickRight);
                     scaleGrid.Children.Add(myMajorTickLeft);
 
-                    if (counterOne % ScaleLetteringPosition == 0)
+                    if (majorTickIndex % ScaleLetteringPosition == 0)
                     {
                         // The labels split the value range evenly over the labelled ticks. For
                         // example, with 10 divisions, every 2nd tick labelled and a range of
                         // 0–100, there are 5 steps of 20.
-                        double number = Math.Floor(MajorDivisionsCount / (ScaleLetteringPosition));
-                        double valueScaleLettering = (MaxValue - MinValue) / number;
+                        double scaleLetteringSteps = Math.Floor(MajorDivisionsCount / (ScaleLetteringPosition));
+                        double valueScaleLettering = (MaxValue - MinValue) / scaleLetteringSteps;
                         // Rounding can push a label past MaxValue when the divisions do not split
                         // evenly by ScaleLetteringPosition; such labels are left out.
-                        if (Math.Round(MinValue + Math.Floor(counterOne / ScaleLetteringPosition) * valueScaleLettering) <= MaxValue)
+                        if (Math.Round(MinValue + Math.Floor(majorTickIndex / ScaleLetteringPosition) * valueScaleLettering) <= MaxValue)
                         {
                             TextBlock myValueLeft = new TextBlock();
                             myValueLeft.Height = 2 * ScaleFontSize;
@@ -663,7 +663,7 @@ namespace TemperatureIndicator
                             myValueLeft.FontWeight = FontWeights.Bold;
                             myValueLeft.FontSize = ScaleFontSize;
                             myValueLeft.FontFamily = ElementFontFamily;
-                            myValueLeft.Text = Math.Round(MinValue + Math.Floor(counterOne / ScaleLetteringPosition) * valueScaleLettering).ToString();
+                            myValueLeft.Text = Math.Round(MinValue + Math.Floor(majorTickIndex / ScaleLetteringPosition) * valueScaleLettering).ToString();
 
 
                             TextBlock myValueRight = new TextBlock();
@@ -674,7 +674,7 @@ namespace TemperatureIndicator
                             myValueRight.FontWeight = FontWeights.Bold;
                             myValueRight.FontSize = ScaleFontSize;
                             myValueRight.FontFamily = ElementFontFamily;
-                            myValueRight.Text = Math.Round(MinValue + Math.Floor(counterOne / ScaleLetteringPosition) * valueScaleLettering).ToString();
+                            myValueRight.Text = Math.Round(MinValue + Math.Floor(majorTickIndex / ScaleLetteringPosition) * valueScaleLettering).ToString();
 
                             // Labels are centred vertically on the tick. The fixed width of 40
                             // limits how many digits fit.
@@ -694,11 +694,11 @@ namespace TemperatureIndicator
                         }
                     }
 
-                    for (double counterTwo = 1; counterTwo <= this.MinorDivisionsCount; counterTwo++)
+                    for (double minorTickIndex = 1; minorTickIndex <= this.MinorDivisionsCount; minorTickIndex++)
                     {
                         // The top major tick has no interval above it, so no minor ticks are drawn
                         // there.
-                        if (counterOne != (MajorDivisionsCount))
+                        if (majorTickIndex != (MajorDivisionsCount))
                         {
                             Rectangle myMinortickLeft = new Rectangle();
                             myMinortickLeft.Height = MinorTickSize.Height;
@@ -718,7 +718,7 @@ namespace TemperatureIndicator
                             // Minor ticks divide each major interval into MinorDivisionsCount + 1
                             // equal parts above the major tick. For example, 17 / (4 + 1) gives a
                             // step of 3.4.
-                            minortickTranslator.Y = majorTranslator.Y - counterTwo * ((170 / (MajorDivisionsCount)) / (this.MinorDivisionsCount + 1));
+                            minortickTranslator.Y = majorTranslator.Y - minorTickIndex * ((170 / (MajorDivisionsCount)) / (this.MinorDivisionsCount + 1));
 
                             minortickTransformer.Children.Add(minortickTranslator);
 
